@@ -1,0 +1,13 @@
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using LabelsMaker.ViewModels;
+using LabelsMaker.Models;
+
+namespace LabelsMaker.Models
+{
+    public interface IETemplateDataSource
+    {
+        ObservableCollection<IETemplateRow> Rows { get; set; }
+    }
+}
