@@ -12,7 +12,6 @@ using LabelsMaker.Commands;
 using LabelsMaker.Models;
 using LabelsMaker.Models.Base;
 using LabelsMaker.ViewModel;
-using LabelsMaker.Windows;
 using Microsoft.Win32;
 using static LabelsMaker.ViewModels.VMDataSource;
 

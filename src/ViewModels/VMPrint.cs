@@ -134,8 +134,8 @@ namespace LabelsMaker.ViewModels
         Set(ref selectedPaperSize, value);
         // PaperSize reports its dimensions in printer units. They are converted to millimetres so
         // that they match the PageSizesMM values.
-        PageWidth = SelectedPaperSize.Width.UnitsToMM();
-        PageHeight = SelectedPaperSize.Height.UnitsToMM();
+        PageWidth = ((double)SelectedPaperSize.Width).UnitsToMM();
+        PageHeight = ((double)SelectedPaperSize.Height).UnitsToMM();
       }
     }
 

@@ -219,7 +219,7 @@ namespace LabelsMaker.ViewModels
 
         private void AddNewEcanvasExecute(object p)
         {
-            ETemplate.ECanvasList.Add(new ECanvas() { Name = GetUniqCanvasName(ETemplate) });
+            ETemplate.ECanvasList.Add(new ECanvas() { Name = GetUniqCanvasName(ETemplate), DataSourceDT = ETemplate.DataSourceDT });
 
         }
 
