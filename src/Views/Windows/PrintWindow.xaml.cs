@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace LabelsMaker.Views.Windows
+{
+    public partial class PrintWindow : Window
+    {
+        public PrintWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

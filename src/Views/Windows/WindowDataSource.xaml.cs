@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace LabelsMaker.Views.Windows
+{
+    public partial class WindowDataSource : Window
+    {
+        public WindowDataSource()
+        {
+            InitializeComponent();
+        }
+    }
+}
