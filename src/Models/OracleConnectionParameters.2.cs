@@ -14,6 +14,7 @@ namespace LabelsMaker.Models
 
         private string appFolder = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         Oracle.ManagedDataAccess.Client.OracleConnection connectOracle;
+        Oracle.ManagedDataAccess.Client.OracleTransaction transaction;
 
         public WorkerWithOracle() {}
 
@@ -140,6 +141,26 @@ namespace LabelsMaker.Models
                 if (er.Number == 1017) return (1017, "Неверный логин или пароль!");
                 else return (er.Number, Convert.ToString(er));
             }
+        }
+
+        /// <summary>
+        /// Начинает транзакцию: запросы до EndTransaction фиксируются или откатываются вместе
+        /// </summary>
+        public void BeginTransaction()
+        {
+            transaction = connectOracle.BeginTransaction();
+        }
+
+        /// <summary>
+        /// Фиксирует (isCommit = true) или откатывает начатую транзакцию; без транзакции ничего не делает
+        /// </summary>
+        public void EndTransaction(bool isCommit)
+        {
+            if (transaction == null) return;
+            if (isCommit) transaction.Commit();
+            else transaction.Rollback();
+            transaction.Dispose();
+            transaction = null;
         }
 
         public OracleResponseText RequestForDelete(string query)

@@ -437,8 +437,12 @@ namespace LabelsMaker.ViewModels
                     if (MessageBox.Show(String.Format(Message_TextOfQuetionOverWriteKit, kitName),
                         Message_TitleOfQuetionReOverWriteKit, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     {
+                        // Удаление старого набора и запись нового идут в одной транзакции,
+                        // чтобы при ошибке записи старый набор остался в базе
+                        SelectedWorkerWithOracle.WorkerWithOracle.BeginTransaction();
                         if (DeleteKit(kitName) == false)
                         {
+                            SelectedWorkerWithOracle.WorkerWithOracle.EndTransaction(false);
                             MessageBox.Show(Message_TextOfErrorAtTryToDeleteKit);
                             return;
                         }
@@ -456,6 +460,7 @@ namespace LabelsMaker.ViewModels
             }
 
             var eTemplateConvertResult = SendTemplateToOracle(NameOfTable, kitName, ETemplate.ConvertToTemplateObject());
+            SelectedWorkerWithOracle.WorkerWithOracle.EndTransaction(eTemplateConvertResult.result);
             if (eTemplateConvertResult.result)
             {
                 ETemplate.Name = kitName;
