@@ -429,9 +429,9 @@ namespace LabelsMaker.ViewModels
             {
                 if (!System.IO.File.Exists(StartUpOptions.PathToKit))
                     throw new Exception("Не существует файл с набором этикеток: "+ StartUpOptions.PathToKit);
-                // ImportFromXml also sets ETemplate; on a load error it shows a message box and
-                // leaves ETemplate unchanged, which may be null.
-                ImportFromXml(StartUpOptions.PathToKit);
+                // ImportFromXml also sets ETemplate; a load error is thrown here, not shown in a
+                // message box, so the run ends with that message.
+                ImportFromXml(StartUpOptions.PathToKit, false);
                 if (StartUpOptions.NameOfSample != null)
                 {
                     // If the named canvas is absent, the first canvas chosen by the ETemplate
@@ -565,7 +565,8 @@ namespace LabelsMaker.ViewModels
         /// Загрузка шаблона из XML файла
         /// </summary>
         /// <param name="fileName"></param>
-        public ETemplate ImportFromXml(string fileName)
+        /// <param name="isShowError">false - ошибка загрузки выбрасывается, а не показывается</param>
+        public ETemplate ImportFromXml(string fileName, bool isShowError = true)
         {
             try
             {
@@ -578,6 +579,7 @@ namespace LabelsMaker.ViewModels
             }
             catch (Exception ex)
             {
+                if (!isShowError) throw new Exception("Ошибка импорта. " + ex.Message);
                 MessageBox.Show("Ошибка импорта. " + ex.Message);
             }
 
