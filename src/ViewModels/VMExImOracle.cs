@@ -568,7 +568,7 @@ namespace LabelsMaker.ViewModels
             var response = SelectedWorkerWithOracle.WorkerWithOracle.RequestForSelect("select * from " + NameOfTable + " where KIT_NAME = '" + EscapeSqlText(nameOfKit) + @"'");
             if (!string.IsNullOrEmpty(response.Error))
             {
-                return ("",null);
+                return (response.Error, null);
             }
 
             return ("", response.DataTable);
