@@ -218,6 +218,10 @@ namespace LabelsMaker.ViewModels
         public ICommand ExportToOracle_Execute { get; private set; }
         private bool CanExportToOracle(object p)
         {
+            if (SelectedWorkerWithOracle == null)
+            {
+                return false;
+            }
             if (IsNewKit && string.IsNullOrEmpty(NameOfKit))
             {
                 return false;
@@ -249,6 +253,10 @@ namespace LabelsMaker.ViewModels
         public ICommand ImportFromOracle_Execute { get; private set; }
         private bool CanImportFromOracle(object p)
         {
+            if (SelectedWorkerWithOracle == null)
+            {
+                return false;
+            }
             if (!IsNewKit && string.IsNullOrEmpty(SelectedNameOfKit))
             {
                 return false;
