@@ -705,10 +705,10 @@ namespace LabelsMaker.ViewModels
                 DataTable dt = new DataTable();
                 using (StreamReader sr = new StreamReader(path))
                 {
-                    // The whole file is read at once and split only on '\n', so with CRLF endings
-                    // every row keeps a trailing '\r' in its last cell, and a final newline yields
-                    // one extra row holding a single empty cell.
-                    List<string> rows = sr.ReadToEnd().ToString().Split('\n').ToList();
+                    // The whole file is read at once and split on '\n'; the newlines at its end and
+                    // the '\r' of CRLF endings are dropped, so no cell keeps a '\r' and no empty
+                    // row is added.
+                    List<string> rows = sr.ReadToEnd().ToString().TrimEnd('\r', '\n').Split('\n').Select(r => r.TrimEnd('\r')).ToList();
 
                     List<List<string>> csvCells = new List<List<string>>();
                     rows.ForEach(r => csvCells.Add(r.Split(separator).ToList()));
