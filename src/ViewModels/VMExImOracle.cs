@@ -492,6 +492,15 @@ namespace LabelsMaker.ViewModels
             return value?.Replace("'", "''");
         }
         /// <summary>
+        /// Переводит число, записанное в текущей культуре, в текст запроса Oracle
+        /// </summary>
+        /// <param name="value">Число в текущей культуре</param>
+        /// <returns>Число с точкой или NULL - если строка пустая или не число</returns>
+        private static string ToSqlNumber(string value)
+        {
+            return double.TryParse(value, out double number) ? number.ToString(CultureInfo.InvariantCulture) : "NULL";
+        }
+        /// <summary>
         /// Отправляет запрос на вставку набора в базу Oracle
         /// </summary>
         /// <param name="tableName">Имя Таблицы</param>
@@ -534,14 +543,14 @@ namespace LabelsMaker.ViewModels
                         req += "\n, TEXT, WIDTHTB, HEIGHTTB, ANGLE, ISWRAPING, " +
                             "\nFONTSIZE, FONTNAME, TOP, LEFT)";
                         valueR += ", '" + EscapeSqlText(textObject.Text) + "', "
-                                + textObject.Width + ", "
-                                + textObject.Height + ", "
-                                + textObject.Angle + ", "
+                                + ToSqlNumber(textObject.Width) + ", "
+                                + ToSqlNumber(textObject.Height) + ", "
+                                + ToSqlNumber(textObject.Angle) + ", "
                                 + "'" + EscapeSqlText(textObject.IsWraping) + "', "
-                                + textObject.FontSize + ", "
+                                + ToSqlNumber(textObject.FontSize) + ", "
                                 + "'" + EscapeSqlText(textObject.FontName) + "', "
-                                + textObject.Top + ", "
-                                + textObject.Left + ")";
+                                + ToSqlNumber(textObject.Top) + ", "
+                                + ToSqlNumber(textObject.Left) + ")";
                         requests.Add(req + " " + Environment.NewLine + valueR);
                     }
 
