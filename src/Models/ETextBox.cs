@@ -131,17 +131,20 @@ namespace LabelsMaker.Models
         {
             _TextBlock.MouseUp -= _TextBlock_MouseUp;
             _TextBlock.MouseMove -= _TextBlock_MouseMove;
+            _TextBlock.ReleaseMouseCapture();
         }
 
         /// <summary>
         /// The move and up handlers are attached only for the time the button is held, and removed
-        /// again on mouse up.
+        /// again on mouse up; the mouse is captured so that the up comes here even when the button
+        /// is released outside the block.
         /// </summary>
         private void _TextBox_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // The press point is kept relative to the TextBlock, so dragging moves the block by
             // how far the pointer shifts from it.
             startPoint = e.GetPosition(_TextBlock);
+            _TextBlock.CaptureMouse();
             _TextBlock.MouseUp += this._TextBlock_MouseUp;
             _TextBlock.MouseMove += this._TextBlock_MouseMove;
         }
