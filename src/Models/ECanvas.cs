@@ -327,7 +327,8 @@ namespace LabelsMaker.Models
             }
             if (e.Delta < 0)
             {
-                Scale -= TickFrequency;
+                // Zooming out stops at one step, so the scale never reaches zero or below.
+                Scale = Math.Max(TickFrequency, Scale - TickFrequency);
             }
 
             e.Handled = true;
