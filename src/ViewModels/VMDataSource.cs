@@ -455,13 +455,13 @@ namespace LabelsMaker.ViewModels
                 return;
             try
             {
-                // Load errors are only written to the console, so a bad file leaves the previous
-                // sheet list unchanged with no message to the user.
+                // A file that fails to load is reported to the user and leaves the previous sheet
+                // list unchanged.
                 OpenExcel(fileName);
             }
             catch (Exception e)
             {
-                Console.WriteLine(e);
+                MessageBox.Show(e.Message);
             }
         }
         #endregion
