@@ -108,7 +108,7 @@ namespace LabelsMaker.Models
             this.Height = 75;
             this.Angel = 0;
 
-            BindPropertyTextBox(this._TextBlock, TextBox.TextProperty);
+            BindPropertyTextBox(this._TextBlock, TextBlock.TextProperty);
 
             this.FontsCollection = new ObservableCollection<FontFamily>(Fonts.SystemFontFamilies);
             this.TextBlockFontFamily = this._TextBlock.FontFamily;
@@ -120,8 +120,7 @@ namespace LabelsMaker.Models
         {
             Binding binding = new Binding();
             binding.Source = this;
-            // The path is the literal text "propertyThis", not the name passed in.
-            binding.Path = new PropertyPath("propertyThis");
+            binding.Path = new PropertyPath(nameof(Text));
             binding.Mode = BindingMode.TwoWay;
             binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
             BindingOperations.SetBinding(propertyThis, propertyTextBox, binding);

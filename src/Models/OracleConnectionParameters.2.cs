@@ -29,6 +29,7 @@ namespace LabelsMaker.Models
 
         public string ConnectToWallet()
         {
+            connectOracle?.Dispose();
             connectOracle = new Oracle.ManagedDataAccess.Client.OracleConnection();
             try
             {
@@ -77,6 +78,7 @@ namespace LabelsMaker.Models
 
         public string ConnectToOracle()
         {
+            connectOracle?.Dispose();
             connectOracle = new Oracle.ManagedDataAccess.Client.OracleConnection();
             try
             {
@@ -116,6 +118,9 @@ namespace LabelsMaker.Models
                 connectionString = connectionString.Replace("{'PASSWORD'}", connectionParameters.Password);
             }
 
+            // Прежнее подключение закрывается, пока новое не открыто - подключения нет
+            connectOracle?.Dispose();
+            Connected = false;
             connectOracle = new Oracle.ManagedDataAccess.Client.OracleConnection();
 
             if (connectionParameters.IsNeedWallet)

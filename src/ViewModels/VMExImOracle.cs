@@ -685,8 +685,8 @@ namespace LabelsMaker.ViewModels
                 double w = eCanvas.Width;
                 double h = eCanvas.Height;
                 
-                double.TryParse(dr["Height"].ToString(), out h);
-                double.TryParse(dr["Width"].ToString(), out w);
+                if (!double.TryParse(dr["Height"].ToString(), out h)) h = eCanvas.Height;
+                if (!double.TryParse(dr["Width"].ToString(), out w)) w = eCanvas.Width;
                 
                 templateObject.CanvasObjects.Add(new CanvasObject()
                 {

@@ -192,7 +192,8 @@ namespace LabelsMaker.ViewModels
                 }
                 catch (Exception)
                 {
-
+                    // Файл не удален - подключение остается в списке, как и на диске
+                    return;
                 }
 
             }

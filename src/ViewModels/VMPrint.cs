@@ -334,12 +334,19 @@ namespace LabelsMaker.ViewModels
       var xpsTemp = "temp.xps";
       File.Delete(xpsTemp);
       XpsDocument xpsDocument = new XpsDocument(xpsTemp, FileAccess.Write);
-      XpsDocumentWriter writer = XpsDocument.CreateXpsDocumentWriter(xpsDocument);
-      // Writes the current DocumentForPrint. Call a recalculation first if the margins or page
-      // size have changed.
-      writer.Write(DocumentForPrint.DocumentPaginator);
-      // The package must be closed so that the file is complete before the converter reads it.
-      xpsDocument.Close();
+      try
+      {
+        XpsDocumentWriter writer = XpsDocument.CreateXpsDocumentWriter(xpsDocument);
+        // Writes the current DocumentForPrint. Call a recalculation first if the margins or page
+        // size have changed.
+        writer.Write(DocumentForPrint.DocumentPaginator);
+      }
+      finally
+      {
+        // The package must be closed so that the file is complete before the converter reads it,
+        // and so that a failed write does not keep the file open.
+        xpsDocument.Close();
+      }
       XpsConverter.Convert(xpsTemp, filePath, 0);
       File.Delete(xpsTemp);
     }

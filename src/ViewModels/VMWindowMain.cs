@@ -41,9 +41,8 @@ namespace LabelsMaker.ViewModels
             {
                 Set(ref eTemplate, value);
                 // Selecting the first canvas keeps SelectedECanvas pointing into the newly
-                // assigned template; an empty or null list leaves the previous selection in place.
-                if (value?.ECanvasList != null && value.ECanvasList.Count>0)
-                    SelectedECanvas = value.ECanvasList[0];                    
+                // assigned template; a null template or an empty or null list selects nothing.
+                SelectedECanvas = value?.ECanvasList?.FirstOrDefault();
             }
         }
 
@@ -449,7 +448,7 @@ namespace LabelsMaker.ViewModels
                 var fileExtension = System.IO.Path.GetExtension(StartUpOptions.PathToSource);
                 // The extension check ignores case, so ".XLSX" is accepted.
                 if (fileExtension.ToLower()!=".xls" && fileExtension.ToLower() != ".xlsx" && fileExtension.ToLower() != ".csv")
-                    throw new Exception("Файл источника может быть Excel(*.xls, *.xlsx) или CSV файл. " + StartUpOptions.PathToKit);
+                    throw new Exception("Файл источника может быть Excel(*.xls, *.xlsx) или CSV файл. " + StartUpOptions.PathToSource);
                 
 
                 if (StartUpOptions.FirstRowIsHeaders != null)
@@ -486,7 +485,7 @@ namespace LabelsMaker.ViewModels
 
                
                 if (ETemplate.DataSourceDT == null)
-                    throw new Exception("Пустой источник данных" + StartUpOptions.PathToKit);
+                    throw new Exception("Пустой источник данных: " + StartUpOptions.PathToSource);
 
            
 
