@@ -71,7 +71,7 @@ namespace LabelsMaker.Models
             set { this.Set(ref fontSize, value); _TextBlock.FontSize = value; }
         }
         double angle;
-        public double Angel
+        public double Angle
         {
             get { return this.angle; }
             // A RenderTransform rotates only the drawing, so layout still uses the unrotated size.
@@ -106,14 +106,14 @@ namespace LabelsMaker.Models
             this.CanvasTop = 100;
             this.Width = 100;
             this.Height = 75;
-            this.Angel = 0;
+            this.Angle = 0;
 
             BindPropertyTextBox(this._TextBlock, TextBlock.TextProperty);
 
             this.FontsCollection = new ObservableCollection<FontFamily>(Fonts.SystemFontFamilies);
             this.TextBlockFontFamily = this._TextBlock.FontFamily;
             this.FontSize = this._TextBlock.FontSize;
-            this._TextBlock.MouseDown += _TextBox_MouseDown;
+            this._TextBlock.MouseDown += _TextBlock_MouseDown;
         }
         void BindPropertyTextBox(DependencyObject propertyThis,
             DependencyProperty propertyTextBox)
@@ -138,7 +138,7 @@ namespace LabelsMaker.Models
         /// again on mouse up; the mouse is captured so that the up comes here even when the button
         /// is released outside the block.
         /// </summary>
-        private void _TextBox_MouseDown(object sender, MouseButtonEventArgs e)
+        private void _TextBlock_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // The press point is kept relative to the TextBlock, so dragging moves the block by
             // how far the pointer shifts from it.

@@ -62,11 +62,11 @@ namespace LabelsMaker.Models
             get { return this.connectionStringDefault; }
             set { this.Set(ref connectionStringDefault, value); }
         }
-        string nameOfTableWithProductsExpExp;
+        string nameOfTableWithProductsExp;
         public string NameOfTableWithProductsExp
         {
-            get { return this.nameOfTableWithProductsExpExp; }
-            set { this.Set(ref nameOfTableWithProductsExpExp, value); }
+            get { return this.nameOfTableWithProductsExp; }
+            set { this.Set(ref nameOfTableWithProductsExp, value); }
         }
         string nameOfTableWithProductsEtalon;
         public string NameOfTableWithProductsEtalon

@@ -48,7 +48,7 @@ namespace LabelsMaker.Models
                 using (var reader = new StringReader(xml))
                 {
                     TemplateObject templateObject = (TemplateObject)serializer.Deserialize(reader);
-                    CopyEcanvasData(templateObject);
+                    CopyTemplateObjectData(templateObject);
                 }
             }
             catch (Exception e)
@@ -58,7 +58,7 @@ namespace LabelsMaker.Models
             }
         }
 
-        private void CopyEcanvasData(TemplateObject templateObject)
+        private void CopyTemplateObjectData(TemplateObject templateObject)
         {
             Name = templateObject.Name;
             Description = templateObject.Description;

@@ -33,11 +33,11 @@ namespace LabelsMaker.Models
             connectOracle = new Oracle.ManagedDataAccess.Client.OracleConnection();
             try
             {
-                string User = "<DB_USER>";
-                string Pass = "<DB_PASSWORD>";
+                string user = "<DB_USER>";
+                string password = "<DB_PASSWORD>";
 
 
-                string connectionString = "User Id=" + User + ";Password=" + Pass + ";Data Source=" +
+                string connectionString = "User Id=" + user + ";Password=" + password + ";Data Source=" +
                     "(description=(retry_count=20)" +
                     "(retry_delay=3)" +
                     "(address=" +
@@ -190,12 +190,12 @@ namespace LabelsMaker.Models
             OracleResponse response = new OracleResponse();
 
             Oracle.ManagedDataAccess.Client.OracleCommand cmd = new Oracle.ManagedDataAccess.Client.OracleCommand(query, connectOracle);
-            Oracle.ManagedDataAccess.Client.OracleDataAdapter OracleDataAdapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(cmd);
+            Oracle.ManagedDataAccess.Client.OracleDataAdapter oracleDataAdapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(cmd);
             System.Data.DataSet dataSet = new System.Data.DataSet();
 
             try
             {
-                OracleDataAdapter.Fill(dataSet);  // заполняем DataSet результатом  
+                oracleDataAdapter.Fill(dataSet);  // заполняем DataSet результатом  
                 response.DataTable = dataSet.Tables[0];    // отображаем данные в таблице  
                 response.Error = "";
             }
@@ -205,7 +205,7 @@ namespace LabelsMaker.Models
                 response.Error = Convert.ToString(ex);
             }
             dataSet.Dispose();
-            OracleDataAdapter.Dispose();
+            oracleDataAdapter.Dispose();
             cmd.Dispose();
 
             return response;
@@ -217,14 +217,14 @@ namespace LabelsMaker.Models
 
             using (Oracle.ManagedDataAccess.Client.OracleCommand cmd = new Oracle.ManagedDataAccess.Client.OracleCommand(query, connectOracle))
             {
-                using (Oracle.ManagedDataAccess.Client.OracleDataAdapter OracleDataAdapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter())
+                using (Oracle.ManagedDataAccess.Client.OracleDataAdapter oracleDataAdapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter())
                 {
                     using (System.Data.DataSet dataSet = new System.Data.DataSet())
                     {
                         try
                         {
-                            OracleDataAdapter.SelectCommand = cmd;
-                            OracleDataAdapter.Fill(dataSet);  // заполняем DataSet результатом  
+                            oracleDataAdapter.SelectCommand = cmd;
+                            oracleDataAdapter.Fill(dataSet);  // заполняем DataSet результатом  
 
                             System.Data.DataSet ds = new System.Data.DataSet();
                             ds = dataSet.Copy();

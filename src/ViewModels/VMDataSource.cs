@@ -811,11 +811,11 @@ namespace LabelsMaker.ViewModels
                 }
 
                 // Записываем данные
-                bool bIsFirs = IsFirstRowHeaders;              // Флаг стоит для пропуска первой строки, если она содержит наименования
+                bool skipFirstRow = IsFirstRowHeaders;              // Флаг стоит для пропуска первой строки, если она содержит наименования
                 foreach (var rowExcel in range.Rows())
                 {
-                    if (bIsFirs)
-                    { bIsFirs = false; continue; }
+                    if (skipFirstRow)
+                    { skipFirstRow = false; continue; }
 
                     int counter = 0;
                     DataRow newRow = dt.NewRow();

@@ -580,7 +580,7 @@ namespace LabelsMaker.ViewModels
         /// <param name="nameOfTable">Имя таблицы из которой загружается  набор</param>
         /// <param name="nameOfKit">Имя загружаемого набора</param>
         /// <returns></returns>
-        private (string massage, DataTable dataTable) LoadKit(string nameOfTable, string nameOfKit)
+        private (string message, DataTable dataTable) LoadKit(string nameOfTable, string nameOfKit)
         {
             var response = SelectedWorkerWithOracle.WorkerWithOracle.RequestForSelect("select * from " + NameOfTable + " where KIT_NAME = '" + EscapeSqlText(nameOfKit) + @"'");
             if (!string.IsNullOrEmpty(response.Error))
@@ -634,9 +634,9 @@ namespace LabelsMaker.ViewModels
 
             var resultLoading = LoadKit(NameOfTable, SelectedNameOfKit);
 
-            if (!string.IsNullOrEmpty(resultLoading.massage))
+            if (!string.IsNullOrEmpty(resultLoading.message))
             {
-                MessageBox.Show(String.Format(Message_TextOfErrorLoadingKit, Environment.NewLine, resultLoading.massage));
+                MessageBox.Show(String.Format(Message_TextOfErrorLoadingKit, Environment.NewLine, resultLoading.message));
                 return;
             }
 

@@ -261,12 +261,12 @@ namespace LabelsMaker.ViewModels
       }
 
       //считаем количество этикеток, которое может туда поместиться
-      var countСanvasInFixedPage = GetCountCanvas(canvasWidth, canvasHeight, pageWidth - LeftField.MMToUnits() - RightField.MMToUnits(), pageHeight - TopField.MMToUnits() - BottomField.MMToUnits());
+      var countCanvasInFixedPage = GetCountCanvas(canvasWidth, canvasHeight, pageWidth - LeftField.MMToUnits() - RightField.MMToUnits(), pageHeight - TopField.MMToUnits() - BottomField.MMToUnits());
 
       FixedDocument fixedDocument = new FixedDocument();
 
       //разбиваем массив этикеток на чунки чтобы вписать на страницу
-      var canvasChunkList = eCanvasList.ChunkBy(countСanvasInFixedPage);
+      var canvasChunkList = eCanvasList.ChunkBy(countCanvasInFixedPage);
 
       if (canvasChunkList != null)
       {
