@@ -29,7 +29,7 @@ namespace LabelsMaker.Models
                     serializer.Serialize(writer, this);
                     // The text is read inside the writer's using block; indented output is kept as
                     // it stands.
-                    xml = sww.ToString(); // Your XML
+                    xml = sww.ToString();
                 }
             }
 

@@ -226,8 +226,7 @@ namespace LabelsMaker.Models
                             oracleDataAdapter.SelectCommand = cmd;
                             oracleDataAdapter.Fill(dataSet);  // заполняем DataSet результатом  
 
-                            System.Data.DataSet ds = new System.Data.DataSet();
-                            ds = dataSet.Copy();
+                            System.Data.DataSet ds = dataSet.Copy();
                             dataSet.Dispose();
 
 

@@ -75,10 +75,6 @@ namespace LabelsMaker.ViewModels
             get { return selectedTableUserRow; }
             set
             {
-                if (this.DataTableSourceUser != null)
-                {
-                    int columnsCount = this.DataTableSourceUser.Columns.Count;
-                }
                 Set(ref selectedTableUserRow, value);
             }
         }
@@ -708,7 +704,7 @@ namespace LabelsMaker.ViewModels
                     // The whole file is read at once and split on '\n'; the newlines at its end and
                     // the '\r' of CRLF endings are dropped, so no cell keeps a '\r' and no empty
                     // row is added.
-                    List<string> rows = sr.ReadToEnd().ToString().TrimEnd('\r', '\n').Split('\n').Select(r => r.TrimEnd('\r')).ToList();
+                    List<string> rows = sr.ReadToEnd().TrimEnd('\r', '\n').Split('\n').Select(r => r.TrimEnd('\r')).ToList();
 
                     List<List<string>> csvCells = new List<List<string>>();
                     rows.ForEach(r => csvCells.Add(r.Split(separator).ToList()));
@@ -853,7 +849,7 @@ namespace LabelsMaker.ViewModels
                 DataTable dt = new DataTable();
                 using (StreamReader sr = new StreamReader(path))
                 {
-                    string[] rows = sr.ReadToEnd().ToString().Split('\n');
+                    string[] rows = sr.ReadToEnd().Split('\n');
                     for (int row = 0; row < rows.Count() - 1; row++)
                     {
 
@@ -871,7 +867,7 @@ namespace LabelsMaker.ViewModels
                             DataRow newrow = dt.NewRow();
                             for (int cell = 0; cell < cells.Count(); cell++)
                             {
-                                newrow[cell] = cells[cell].ToString();
+                                newrow[cell] = cells[cell];
                             }
 
                             dt.Rows.Add(newrow);

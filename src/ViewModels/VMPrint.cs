@@ -185,7 +185,6 @@ namespace LabelsMaker.ViewModels
     {
       //Задаем параметры печати
       RegistryCommnads();
-      var pdialog = new System.Windows.Forms.PrintDialog();
       FillPageSizes();
       SelectPageSizeByName("A4");
     }

@@ -453,11 +453,10 @@ namespace LabelsMaker.ViewModels
 
                 if (StartUpOptions.FirstRowIsHeaders != null)
                 {
-                     var IsFirstRowAreHeaders = true;
                      // A value that is not "true" or "false" leaves the data source's default
                      // header setting.
-                     if (Boolean.TryParse(StartUpOptions.FirstRowIsHeaders, out IsFirstRowAreHeaders))
-                         vmDataSource.IsFirstRowHeaders = IsFirstRowAreHeaders;
+                     if (Boolean.TryParse(StartUpOptions.FirstRowIsHeaders, out var isFirstRowAreHeaders))
+                         vmDataSource.IsFirstRowHeaders = isFirstRowAreHeaders;
                 }
 
                 if (fileExtension.ToLower() == ".csv")
