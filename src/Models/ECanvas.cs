@@ -116,7 +116,7 @@ namespace LabelsMaker.Models
                 {
                     // 0.26458333 mm per pixel is 25.4 mm / 96 px, so a 208 px canvas reads as
                     // about 55 mm.
-                    width = _Canvas.ActualWidth * 0.26458333333333334;
+                    width = _Canvas.ActualWidth.UnitsToMM();
                 }
                 return width;
             }
@@ -125,7 +125,7 @@ namespace LabelsMaker.Models
                 Set(ref width, value);
                 // Dividing by the same factor turns millimetres back into pixels: 55 mm gives
                 // about 207.9 px.
-                _Canvas.Width = value / 0.26458333333333334;
+                _Canvas.Width = value.MMToUnits();
             }
         }
         public double Height
@@ -134,14 +134,14 @@ namespace LabelsMaker.Models
             {
                 if (height <= 0)
                 {
-                    height = _Canvas.ActualHeight * 0.26458333333333334;
+                    height = _Canvas.ActualHeight.UnitsToMM();
                 }
                 return height;
             }
             set
             {
                 Set(ref height, value);
-                _Canvas.Height = value / 0.26458333333333334;
+                _Canvas.Height = value.MMToUnits();
             }
         }
         public string Description

@@ -92,11 +92,11 @@ namespace LabelsMaker.Models
         double canvasLeftMM;
         public double CanvasLeftMM
         {
-            get { return this.canvasLeft * 0.26458333333333334; }
+            get { return this.canvasLeft.UnitsToMM(); }
             set
             {
                 this.Set(ref canvasLeftMM, value);
-                if (!isGaggedLeft) this.CanvasLeft = value / 0.26458333333333334;
+                if (!isGaggedLeft) this.CanvasLeft = value.MMToUnits();
                 isGaggedLeft = false;
             }
         }
